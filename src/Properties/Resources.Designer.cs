@@ -1,0 +1,92 @@
+namespace FTM.UI.ExDuplicates.Properties {
+    /// <summary>
+    ///   Une classe de ressource fortement typée destinée, entre autres, à la consultation des chaînes localisées.
+    /// </summary>
+    // Cette classe a été générée automatiquement par la classe StronglyTypedResourceBuilder
+    // à l'aide d'un outil, tel que ResGen ou Visual Studio.
+    // Pour ajouter ou supprimer un membre, modifiez votre fichier .ResX, puis réexécutez ResGen
+    // avec l'option /str ou régénérez votre projet VS.
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal class Resources {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal Resources() {
+        }
+        
+        /// <summary>
+        ///   Retourne l'instance ResourceManager mise en cache utilisée par cette classe.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("FTM.UI.ExDuplicates.Properties.Resources", typeof(Resources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   Remplace la propriété CurrentUICulture du thread actuel pour toutes
+        ///   recherches de ressources à l'aide de cette classe de ressource fortement typée.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        /// <summary>
+        ///   Recherche une chaîne localisée semblable à -- Set temp_store = MEMORY.
+        ///PRAGMA temp_store = MEMORY;
+        ///
+        ///-- check for person duplicates.
+        ///PRAGMA ignore_check_constraints=ON;
+        ///BEGIN IMMEDIATE;
+        ///
+        ///UPDATE Names
+        ///SET Surname = TRIM(Surname),
+        ///	Forename = TRIM(Forename);
+        ///
+        ///UPDATE Person
+        ///SET RIN = -(RIN)
+        ///WHERE ((RIN IS NOT NULL) AND (RIN &lt; 1));
+        ///
+        ///-- set a stamp to all person entities before checking duplicates, also remap secondaries to primaries.
+        ///UPDATE Person
+        ///SET personExId = ID;
+        ///
+        ///UPDATE Relationships
+        ///SET secondaryID = pri.personID
+        ///FROM
+        ///	(SELECT personExId, personID
+        ///	 FROM Person) AS pri
+        ///WHERE Relationships.secon [le reste du texte est tronqué]";.
+        /// </summary>
+        internal static string FixDuplicateScript {
+            get {
+                return ResourceManager.GetString("FixDuplicateScript", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Recherche une chaîne localisée semblable à Test.
+        /// </summary>
+        internal static string Test {
+            get {
+                return ResourceManager.GetString("Test", resourceCulture);
+            }
+        }
+    }
+}

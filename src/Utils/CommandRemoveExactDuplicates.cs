@@ -1,0 +1,16 @@
+/*
+ * Declares the exact-duplicate removal command, bound to the current CommandManager with two fixed
+ * flags passed to its base.
+ */
+using FTM.Shared.Commands;
+
+namespace FTM.UI.ExDuplicates.Utils
+{
+    public class CommandRemoveExactDuplicates : CommandBoundary
+    {
+        public CommandRemoveExactDuplicates(string name, CommandOwner? owner, int? ownerId, CommandOperationType? commandType)
+                               : base(name, CommandManager.Current, owner, ownerId, commandType, true, false)
+        {
+        }
+    }
+}
