@@ -9,8 +9,8 @@ using FTM.Shared.Interfaces;
 using FTM.Shared.Services;
 using FTM.Shared.ViewModels;
 using FTM.UI.ExDuplicates.Collections;
-using MyFamily.Shared;
-using MyFamily.Shared.Interfaces;
+using TaldaTor.Shared;
+using TaldaTor.Shared.Interfaces;
 
 namespace FTM.UI.ExDuplicates
 {

@@ -2,7 +2,7 @@
  * Presents a dictionary that maps each origin id to its duplicate ids as a read-only list of group
  * view models. Each group is built on first index access and cached by origin id. Positions follow
  * the dictionary's key order, so the indexer, IndexOf and enumeration all walk Keys the same way.
- * A group's MustBeDeletedCountChanged is forwarded as SelectedDuplicatesChanged. Removing
+ * A group's MustBeDeletedCountChanged raises SelectedDuplicatesChanged with the total marked. Removing
  * duplicates updates both the cached groups and the shared id lists. A group whose list becomes
  * empty is dropped entirely and announced through CollectionChanged.
  */
@@ -243,12 +243,12 @@ namespace FTM.UI.ExDuplicates.Collections
         public event EventHandler<int> SelectedDuplicatesChanged;
 
         /// <summary>
-        /// Passes on the count from the group that changed, not a total across groups. For example,
-        /// if group A has 2 marked and group B changes to 1, the event carries 1.
+        /// Passes on the total marked across all groups, not only the count of the group that
+        /// changed. For example, if group A has 2 marked and group B changes to 1, the event carries 3.
         /// </summary>
         private void DEVM_MustBeDeletedCountChanged(object sender, int e)
         {
-            SelectedDuplicatesChanged?.Invoke(this, e); // raise the event
+            SelectedDuplicatesChanged?.Invoke(this, GetSelectedItems().Count); // raise the event
         }
 
 

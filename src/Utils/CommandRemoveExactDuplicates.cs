@@ -8,7 +8,7 @@ namespace FTM.UI.ExDuplicates.Utils
 {
     public class CommandRemoveExactDuplicates : CommandBoundary
     {
-        public CommandRemoveExactDuplicates(string name, CommandOwner? owner, int? ownerId, CommandOperationType? commandType)
+        public CommandRemoveExactDuplicates(string name, CommandOwner? owner = null, int? ownerId = null, CommandOperationType? commandType = null)
                                : base(name, CommandManager.Current, owner, ownerId, commandType, true, false)
         {
         }
