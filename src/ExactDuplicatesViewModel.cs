@@ -307,8 +307,9 @@ public class ExactDuplicatesViewModel : ViewModelBase
 		}
 	}
 	/*
-	* a pair of the same relationship with the same primary/secondary and the same status;
-	* switched primary/secondary and different relationship status are NOT CONSIDERED
+	* a pair of the same relationship with the same primary/secondary and the same status, the
+	* duplicate person counting as the origin person; switched primary/secondary and different
+	* relationship status are NOT CONSIDERED
 	*/
 	private List<(IRelationship, IRelationship)> GetRelationshipPairs(IPerson originPerson, IPerson duplicatePerson)
 	{
@@ -320,13 +321,16 @@ public class ExactDuplicatesViewModel : ViewModelBase
 
 		var originRelationships = originPerson.GetRelationships(false);
 		var duplicateRelationships = duplicatePerson.GetRelationships(false);
+		// The duplicate person stands in its relationships where the origin person stands in the
+		// origin's, so its id is compared as the origin's id.
+		int? AsOrigin(IPerson person) => person?.ID == duplicatePerson.ID ? originPerson.ID : person?.ID;
 
 		foreach (var originRelationship in originRelationships)
 			foreach (var duplicateRelationship in duplicateRelationships)
 			{
 				if (originRelationship.Nature == duplicateRelationship.Nature)
 				{
-					if ((originRelationship.Primary?.ID == duplicateRelationship?.Primary?.ID) && (originRelationship.Secondary?.ID == duplicateRelationship?.Secondary?.ID) && (originRelationship.Status == duplicateRelationship.Status))
+					if ((originRelationship.Primary?.ID == AsOrigin(duplicateRelationship?.Primary)) && (originRelationship.Secondary?.ID == AsOrigin(duplicateRelationship?.Secondary)) && (originRelationship.Status == duplicateRelationship.Status))
 					{
 						result.Add((originRelationship, duplicateRelationship));
 						// Stops at the first match, so each origin relationship is paired with at
