@@ -284,7 +284,7 @@ public class ExactDuplicatesViewModel : ViewModelBase
 		if (newOwner != null)
 		{
 			FTM.Data.BusinessRules.Media.Link(newOwner, mediaToMigrate);
-			_commandPublicationSrv.RaiseMediaLinkDeleted(this, newOwner, mediaToMigrate);
+			_commandPublicationSrv.RaiseContainerMediaChanged(this, newOwner, mediaToMigrate);
 		}
 	}
 
