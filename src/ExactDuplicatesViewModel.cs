@@ -352,12 +352,12 @@ public class ExactDuplicatesViewModel : ViewModelBase
 		// deletion runs only after that record's media has been moved.
 		RemapMediaFiles(selectedCitationsDuplicates, (id) => _citationManager.Get((SourceID)id) as IMediaContainer, (duplicate) =>
 		{
-			var origin = _citationManager.Get((SourceID)duplicate.Id);
-			if (origin != null)
+			var citation = _citationManager.Get((SourceID)duplicate.Id);
+			if (citation != null)
 			{
 				// CitationData is taken before Delete so the deleted event can still describe the
 				// removed citation.
-				var citationData = new CitationData(origin);
+				var citationData = new CitationData(citation);
 
 				_citationManager.Delete(_citationManager.Get((SourceID)duplicate.Id));
 
@@ -367,18 +367,18 @@ public class ExactDuplicatesViewModel : ViewModelBase
 
 		RemapMediaFiles(selectedFactsDuplicates, (id) => _factManager.Get((FactID)id) as IMediaContainer, (duplicate) =>
 		{
-			var origin = _factManager.Get((FactID)duplicate.Id);
-			if (origin != null)
+			var fact = _factManager.Get((FactID)duplicate.Id);
+			if (fact != null)
 			{
-				var factData = new FactData(origin);
+				var factData = new FactData(fact);
 				// A fact is deleted through its owning container. If the owner is not an
 				// IFactContainer, the fact stays, even though its media has already been moved.
-				var factOwner = (origin as IOwned).Owner as IFactContainer;
+				var factOwner = (fact as IOwned).Owner as IFactContainer;
 				if (factOwner != null)
 				{
-					var isPreferred = origin.IsPreferred;
+					var isPreferred = fact.IsPreferred;
 
-					factOwner.Facts.Delete(origin);
+					factOwner.Facts.Delete(fact);
 					_commandPublicationSrv.RaisePersonFactDeleted(this, factData, factOwner, isPreferred);
 				}
 			}
@@ -395,15 +395,15 @@ public class ExactDuplicatesViewModel : ViewModelBase
 
 		RemapMediaFiles(selectedPeopleDuplicates, (id) => _personManager.Get(id) as IMediaContainer, (duplicate) =>
 		{
-			var origin = _personManager.Get(duplicate.Id);
-			if (origin != null)
+			var person = _personManager.Get(duplicate.Id);
+			if (person != null)
 			{
 				// The person data is captured once so that the preview event before deletion and
 				// the deleted event after it carry the same snapshot.
-				var personData = new PersonData(origin);
+				var personData = new PersonData(person);
 				_commandPublicationSrv.RaisePreviewPersonDeleted(this, personData);
 
-				_dataService.DeletePerson(origin);
+				_dataService.DeletePerson(person);
 
 				_commandPublicationSrv.RaisePersonDeleted(this, personData);
 			}
