@@ -77,12 +77,12 @@ namespace FTM.UI.ExDuplicates.Collections
         /// The handler is detached even when the item was not in this group, so calling this with a
         /// foreign item is harmless. PropertyChanged is raised only when something was removed.
         /// </summary>
-        public bool Remove(DuplicateEntityViewModel items)
+        public bool Remove(DuplicateEntityViewModel item)
         {
-            var retVal = _duplicates.Remove(items);
+            var retVal = _duplicates.Remove(item);
 
             // unsubscribe from MustBeDeletedChanged event
-            items.MustBeDeletedChanged -= Dvm_MustBeDeletedChanged;
+            item.MustBeDeletedChanged -= Dvm_MustBeDeletedChanged;
             if (retVal)
                 RaisePropertyChanged("Duplicates");
 
@@ -93,13 +93,13 @@ namespace FTM.UI.ExDuplicates.Collections
         {
             var retVal = false;
             // for each duplicate entity unsubscribe from MustBeDeletedChanged event and try to remove it if it exists
-            foreach (var ddam in items)
+            foreach (var duplicate in items)
             {
                 // unsubscribe from MustBeDeletedChanged event
-                ddam.MustBeDeletedChanged -= Dvm_MustBeDeletedChanged;
+                duplicate.MustBeDeletedChanged -= Dvm_MustBeDeletedChanged;
                 // The |= makes the result true if any single item was removed. For example, if
                 // only the second of two items is present, the result is true.
-                retVal |= _duplicates.Remove(ddam);
+                retVal |= _duplicates.Remove(duplicate);
             }
 
             if (retVal)

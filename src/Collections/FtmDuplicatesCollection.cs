@@ -168,18 +168,18 @@ namespace FTM.UI.ExDuplicates.Collections
         {
             var retVal = false;
 
-            foreach (var ddam in items)
+            foreach (var duplicate in items)
             {
                 // Each duplicate is offered to the cached groups in turn until one removes it. The
                 // groups it does not belong to merely detach a handler that was never attached.
                 foreach (var requestedItem in _requestedItems)
                 {
-                    var isRemoved = requestedItem.Value.Remove(ddam);
+                    var isRemoved = requestedItem.Value.Remove(duplicate);
                     retVal |= isRemoved;
                     if (isRemoved)
                     {
                         // updating _originDuplicatesIDs after removing
-                        _originDuplicatesIDs[requestedItem.Key].Remove(ddam.Id);
+                        _originDuplicatesIDs[requestedItem.Key].Remove(duplicate.Id);
                         if (requestedItem.Value.Duplicates.Count > 0)
                             break;
                         else
