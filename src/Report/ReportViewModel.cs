@@ -24,7 +24,7 @@ namespace FTM.UI.ExDuplicates.Report
         /// <summary>
         /// 72 units on every side is a 0.75 inch margin.
         /// </summary>
-        private Thickness _thickness = new Thickness(72);
+        private Thickness _pagePadding = new Thickness(72);
 
         private IEnumerable<DuplicatesEntityViewModel> _syncPeople;
         private List<Info> _syncPeopleFlat;
@@ -196,7 +196,7 @@ namespace FTM.UI.ExDuplicates.Report
         private FlowDocument GenerateReport()
         {
             var reportGenerator = new ReportGenerator();
-            return reportGenerator.CreateFlowDocument(_pageSize, _thickness, this);
+            return reportGenerator.CreateFlowDocument(_pageSize, _pagePadding, this);
         }
 
         public RelayCommand SaveToPdfCmd => _saveToPdfCommand;
